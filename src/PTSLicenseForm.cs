@@ -72,8 +72,8 @@ namespace PTSLicense
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.PictureBox pictureBox1;
 
-		public string GetSubscriptionFileOld() { return Globals.appDataFolder + ""; }
-		public string GetSubscriptionFileNew() { return Globals.roamingAppDataFolder + ""; }
+		public string GetSubscriptionFileOld() { return Globals.appDataFolder + @"\subscription.txt"; }
+		public string GetSubscriptionFileNew() { return Globals.roamingAppDataFolder + @"\subscription.txt"; }
 
 		#endregion
 
@@ -244,7 +244,8 @@ namespace PTSLicense
 		{
 			try
 			{
-				StreamWriter g = new StreamWriter("");
+				Directory.CreateDirectory(Globals.appDataFolder);
+				StreamWriter g = new StreamWriter(Globals.appDataFolder + @"\activation.txt");
 				g.WriteLine("" + username);
 				g.Close();
 			}
@@ -253,9 +254,9 @@ namespace PTSLicense
 
 		private void DeleteActivationFile()
 		{
-			if (File.Exists(""))
+			if (File.Exists(Globals.appDataFolder + @"\activation.txt"))
 			{
-				try { File.Delete(""); } catch (Exception) { }
+				try { File.Delete(Globals.appDataFolder + @"\activation.txt"); } catch (Exception) { }
 			}
 		}
 		#endregion
@@ -326,7 +327,7 @@ namespace PTSLicense
 
 			//the link label
 			if (licenseLinkLabel == null) { licenseLinkLabel = new LinkLabel(); }
-			licenseLinkLabel.Text = "";
+			licenseLinkLabel.Text = "Licensing information";
 			licenseLinkLabel.Size = new System.Drawing.Size(460, 40);
 			licenseLinkLabel.Font = new Font("Arial", 8, FontStyle.Regular);
 			licenseLinkLabel.LinkClicked += (Sender, ARGS) => { System.Diagnostics.Process.Start(@"http://www.licensing-portal.example/?page_id=2424"); };   //<-- link to licensing pages
@@ -436,7 +437,7 @@ namespace PTSLicense
 
 			try
 			{
-				System.IO.Directory.CreateDirectory(Globals.appDataFolder);
+				System.IO.Directory.CreateDirectory(Globals.roamingAppDataFolder);
 				using (System.IO.StreamWriter g = new System.IO.StreamWriter(GetSubscriptionFileNew()))
 				{
 					g.WriteLine(savedUsername);
