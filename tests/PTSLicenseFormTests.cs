@@ -104,7 +104,7 @@ namespace PTSLicense.Tests
 
 		private static string Refusal(string Server, string Username, string AccountNumber)
 		{
-			return "The " + Server + " licence server refuses username '" + Username + "' with account number '" + AccountNumber + "'.";
+			return "The " + Server + " server refuses " + Username + ", account " + AccountNumber + ".";
 		}
 
 		#endregion

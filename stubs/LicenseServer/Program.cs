@@ -20,7 +20,7 @@ namespace LicenseServer
 			{
 				HttpListenerContext context = listener.GetContext();
 				string server = context.Request.Url.AbsolutePath.Trim('/');
-				string message = "The " + server + " licence server refuses username '" + context.Request.QueryString["user"] + "' with account number '" + context.Request.QueryString["account"] + "'.";
+				string message = "The " + server + " server refuses " + context.Request.QueryString["user"] + ", account " + context.Request.QueryString["account"] + ".";
 				Console.WriteLine(message);
 				using (StreamWriter writer = new StreamWriter(context.Response.OutputStream))
 				{
