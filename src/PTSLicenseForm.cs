@@ -135,7 +135,7 @@ namespace PTSLicense
 			if ( !previousUsername.Equals(UserLib) || !previousPassword.Equals(PassLib)  )
 			{
 				//change the login info
-				DoLoginFormEvent(UserLib, PassLib);
+				SetLoginInfo(UserLib, PassLib);
 
 				//overwrite with new login info (even if still not verified)
 				try
@@ -408,7 +408,7 @@ namespace PTSLicense
 
 		#region Method: (private) SetLoginInfo()
 
-		private void DoLoginFormEvent(string Username, string Password)
+		private void SetLoginInfo(string Username, string Password)
 		{
 			string oldUsername = savedUsername;
 			string oldPassword = savedPassword;
