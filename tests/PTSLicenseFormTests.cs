@@ -88,7 +88,7 @@ namespace PTSLicense.Tests
 		{
 			Form.Controls.OfType<TextBox>().First().Text = Username;
 			Form.Controls.OfType<TextBox>().Last().Text = AccountNumber;
-			((Button)Form.AcceptButton).PerformClick();
+			Form.AcceptButton.PerformClick();
 		}
 
 		private static string[] Fields(PTSLicenseForm Form)
@@ -122,7 +122,7 @@ namespace PTSLicense.Tests
 				mainShown = MainWindow.Instance.Visible;
 				labels = Form.Controls.OfType<Label>().Select(Label => Label.Text).ToArray();
 				fields = Fields(Form);
-				((Button)Form.CancelButton).PerformClick();
+				Form.CancelButton.PerformClick();
 			});
 			Assert.True(shown);
 			Assert.False(mainShown);
@@ -143,7 +143,7 @@ namespace PTSLicense.Tests
 			{
 				fields = Fields(Form);
 				status = Form.Controls.OfType<Label>().Single(Label => Label.ForeColor == Color.Red).Text;
-				((Button)Form.CancelButton).PerformClick();
+				Form.CancelButton.PerformClick();
 			});
 			Assert.Equal(new[] { "ALICE", "12345" }, fields);
 			Assert.Equal(Refusal("second", "ALICE", "12345"), status);
@@ -180,7 +180,7 @@ namespace PTSLicense.Tests
 			Run(Form =>
 			{
 				fields = Fields(Form);
-				((Button)Form.CancelButton).PerformClick();
+				Form.CancelButton.PerformClick();
 			});
 			Assert.Equal(new[] { "BOB", "678" }, fields);
 		}
@@ -193,7 +193,7 @@ namespace PTSLicense.Tests
 			Run(Form =>
 			{
 				fields = Fields(Form);
-				((Button)Form.CancelButton).PerformClick();
+				Form.CancelButton.PerformClick();
 			});
 			Assert.Equal(new[] { "CAROL", "999" }, fields);
 			Assert.Equal(new[] { "CAROL", "999" }, File.ReadAllLines(Path.Combine(Globals.roamingAppDataFolder, "subscription.txt")));
@@ -209,7 +209,7 @@ namespace PTSLicense.Tests
 			Directory.CreateDirectory(Globals.appDataFolder);
 			File.WriteAllText(Path.Combine(Globals.appDataFolder, "debug"), "");
 			SaveLogin(Globals.roamingAppDataFolder, "alice", "12345");
-			List<string> boxes = Run(Form => ((Button)Form.CancelButton).PerformClick());
+			List<string> boxes = Run(Form => Form.CancelButton.PerformClick());
 			Assert.Equal(2, boxes.Count);
 			string[] first = boxes[0].Split(new[] { "\r\n" }, StringSplitOptions.None);
 			Assert.Contains("ALICE", first[0]);
@@ -260,7 +260,7 @@ namespace PTSLicense.Tests
 				text = link.Text;
 				Assert.Equal(new[] { 0, text.Length }, new[] { link.Links[0].Start, link.Links[0].Length });
 				typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
-				((Button)Form.CancelButton).PerformClick();
+				Form.CancelButton.PerformClick();
 			});
 			Environment.CurrentDirectory = directory;
 			for (int i = 0; i < 50 && !File.Exists(opened); i++) { Thread.Sleep(100); }
